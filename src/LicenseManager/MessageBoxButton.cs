@@ -1,0 +1,10 @@
+namespace LicenseManager
+{
+	public enum MessageBoxButton
+	{
+		OK,
+		OKCancel,
+		YesNo,
+		YesNoCancel
+	};
+}

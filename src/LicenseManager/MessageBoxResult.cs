@@ -1,0 +1,11 @@
+namespace LicenseManager
+{
+	public enum MessageBoxResult
+	{
+		None,
+		OK,
+		Cancel,
+		Yes,
+		No
+	};
+}
