@@ -7,7 +7,7 @@ namespace LicenseManager
 	{
 		public InfoFile (ZalreniaApp app)
 		{
-			Path = string.Format ("{0}/{1}/{2}.INFO", Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), app, app);
+			Path = string.Format ("{0}/{1}/{2}.INFO", Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), app, app);
 			Exists = File.Exists (Path);
 			UserEmailAddress = ReadUserEmailAddress ();
 			UserLicenseKey = ReadUserLicenseKey ();

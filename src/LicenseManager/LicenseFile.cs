@@ -9,7 +9,7 @@ namespace LicenseManager
 	{
 		public LicenseFile (ZalreniaApp app)
 		{
-			Path = string.Format ("{0}/{1}/{2}.LIC", Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), app, app);
+			Path = string.Format ("{0}/{1}/{2}.LIC", Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), app, app);
 			Exists = File.Exists (Path);
 			IsValid = CheckLicenseFileValidity (app);
 		}
@@ -33,7 +33,7 @@ namespace LicenseManager
 				return false;
 
 			string licFileContents = File.ReadAllText(Path).Trim ('\r', '\n', ' ');
-			string password = string.Format("LICENSE_PASSWORD_PLACEHOLDER{0}",app);
+			string password = Password (app);
 			string decrypted = Crypto.Decrypt(licFileContents, password);
 
 			string machineUUID = GetUniqueMachineUUID();
@@ -41,10 +41,18 @@ namespace LicenseManager
 		}
 
 		/// <summary>
+		/// The password that encrypts this app's license file.
+		/// </summary>
+		public static string Password (ZalreniaApp app)
+		{
+			return string.Format("LICENSE_PASSWORD_PLACEHOLDER{0}",app);
+		}
+
+		/// <summary>
 		/// Gets the machine's hardware serial number.
 		/// </summary>
 		/// <returns>The machine's hardware serial number</returns>
-		private string GetUniqueMachineUUID ()
+		public static string GetUniqueMachineUUID ()
 		{
 			ProcessStartInfo info = new ProcessStartInfo ();
 			info.FileName = "/bin/bash";

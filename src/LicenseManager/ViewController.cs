@@ -514,7 +514,7 @@ namespace LicenseManager
 			}
 
 			// No license key required: create a local license and launch.
-			if (! Licensor.DoesAppRequireLicenseKey) {
+			if (! Licensor.IsResetMode && ! Licensor.DoesAppRequireLicenseKey) {
 				Licensor.CreateLocalLicenseKeyFromMachineGUID ();
 				Licensor.LaunchOurApp (true);
 				if (View != null && View.Window != null) {

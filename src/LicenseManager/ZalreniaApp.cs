@@ -62,7 +62,7 @@ namespace LicenseManager
 			var os_version = Environment.OSVersion;
 			var platform_id = os_version.Platform;
 
-			if (platform_id == PlatformID.MacOSX)
+			if (platform_id == PlatformID.MacOSX || platform_id == PlatformID.Unix)
 			{
 				switch (stripped)
 				{
@@ -96,6 +96,16 @@ namespace LicenseManager
 
 		public void Launch(bool realMode)
 		{
+			ProcessStartInfo info = new ProcessStartInfo ();
+			info.FileName = "open";
+			info.Arguments = string.Format("-a \"{0}\"{1}", this, realMode ? "" : " --args -demo");
+			info.UseShellExecute = false;
+			info.CreateNoWindow = true;
+
+			using (Process proc = Process.Start(info))
+			{
+				proc.WaitForExit();
+			}
 		}
 
 		public bool IsAlreadyRunning()

@@ -2,15 +2,6 @@ using AppKit;
 
 namespace LicenseManager
 {
-	public enum MessageBoxButton
-	{
-		OK, OKCancel, YesNoCancel, YesNo
-	}
-	public enum MessageBoxResult
-	{
-		OK, Cancel, Yes, No
-	}
-
 	public static class MessageBox
 	{
 		public static MessageBoxResult Show(NSView view, string messageBoxText, 

@@ -181,8 +181,8 @@ namespace LicenseManager
 				HttpWebRequest request = WebRequest.Create(new System.Uri(s_strAmazonFolderURL + @"/" + strLicenseKeyFilename)) as HttpWebRequest;
 				request.Method = "HEAD";
 				HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-				response.Close();
 				bGotIt = (response.StatusCode == HttpStatusCode.OK);
+				response.Close();
 			}
 			catch
 			{
