@@ -155,10 +155,10 @@ namespace AppKit
 			if (element.Name == "application")
 				return NSApplication.SharedApplication;
 			string customClass = (string)element.Attribute ("customClass");
-			Type type = AppDomain.CurrentDomain.GetAssemblies ()
+			Type type = customClass == null ? null : AppDomain.CurrentDomain.GetAssemblies ()
 				.Where (assembly => assembly.GetReferencedAssemblies ().Any (reference => reference.Name == "Xamarin.Mac"))
 				.SelectMany (assembly => assembly.GetTypes ())
-				.FirstOrDefault (t => customClass != null && t.GetCustomAttribute<RegisterAttribute> ()?.Name == customClass);
+				.FirstOrDefault (t => t.GetCustomAttribute<RegisterAttribute> ()?.Name == customClass);
 			type ??= element.Name.LocalName switch {
 				"window" => typeof (NSWindow),
 				"viewController" => typeof (NSViewController),
@@ -210,9 +210,7 @@ namespace AppKit
 		{
 			Print (title, root);
 			while (isOpen ()) {
-				string line = Console.ReadLine ();
-				if (line == null)
-					NSApplication.SharedApplication.Terminate (NSApplication.SharedApplication);
+				string line = ReadLine ();
 				int equals = line.IndexOf ('=');
 				var views = Visible (root).ToList ();
 				NSTextField field = views.OfType<NSTextField> ().FirstOrDefault (f => f.Cell.Editable && equals > 0 && f.Cell.PlaceholderString == line.Substring (0, equals));
@@ -226,6 +224,15 @@ namespace AppKit
 				} else
 					Console.WriteLine ("(no field or button here: {0})", line);
 			}
+		}
+
+		// The next line of input; end of input quits.
+		internal static string ReadLine ()
+		{
+			string line = Console.ReadLine ();
+			if (line == null)
+				NSApplication.SharedApplication.Terminate (NSApplication.SharedApplication);
+			return line;
 		}
 
 		static IEnumerable<NSView> Visible (NSView view)
@@ -440,11 +447,9 @@ namespace AppKit
 				return (nint)(long)NSAlertButtonReturn.First;
 			Console.WriteLine (string.Join (" ", buttons.Select (title => "[" + title + "]")));
 			while (true) {
-				string line = Console.ReadLine ();
-				if (line == null)
-					NSApplication.SharedApplication.Terminate (NSApplication.SharedApplication);
-				if (buttons.Contains (line.Trim ()))
-					return (nint)((long)NSAlertButtonReturn.First + buttons.IndexOf (line.Trim ()));
+				int index = buttons.IndexOf (Screen.ReadLine ().Trim ());
+				if (index >= 0)
+					return (nint)((long)NSAlertButtonReturn.First + index);
 			}
 		}
 		public nint RunSheetModal (NSWindow sheetWindow)
