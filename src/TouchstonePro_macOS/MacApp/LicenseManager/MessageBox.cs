@@ -10,7 +10,6 @@ namespace LicenseManager
 		{
 			MessageBoxResult result = MessageBoxResult.Cancel;
 			
-			var type = buttonType;
 			var alert = new NSAlert
 			{
 				AlertStyle = style,
@@ -23,7 +22,7 @@ namespace LicenseManager
 				alert.AccessoryView = viewAccessory;
 			}
 
-			switch (type)
+			switch (buttonType)
 			{
 				case MessageBoxButton.OK:
 					alert.AddButton("OK");
@@ -43,9 +42,8 @@ namespace LicenseManager
 					break;
 			}
 			
-			var returnValue = (long)NSAlertButtonReturn.First;
-			returnValue = (long)alert.RunSheetModal(view.Window);
-			switch (type)
+			var returnValue = (long)alert.RunSheetModal(view.Window);
+			switch (buttonType)
 			{
 				case MessageBoxButton.OK:
 					result = MessageBoxResult.OK;
