@@ -255,7 +255,7 @@ namespace LicenseManager
 			try
 			{
 				string			strAppString = strWhichApp + ": " + Assembly.GetEntryAssembly().GetName().Name.ToString();
-				string			strApplicationDate = Foundation.NSBundle.MainBundle.InfoDictionary["CFBundleShortVersionString"].ToString();
+				string			strApplicationVersion = Foundation.NSBundle.MainBundle.InfoDictionary["CFBundleShortVersionString"].ToString();
 
 				string			strLicenseKeyString = "";
 
@@ -426,7 +426,7 @@ namespace LicenseManager
 				HtmlMessage += "<br/>";
 				HtmlMessage += string.Format("&nbsp;&nbsp;&nbsp;&nbsp;<b>Machine ID:</b> {0}", strMachineUUID);
 				HtmlMessage += "<br/>";
-				HtmlMessage += string.Format("&nbsp;&nbsp;&nbsp;&nbsp;<b>Application Version:</b> {0}", strApplicationDate);
+				HtmlMessage += string.Format("&nbsp;&nbsp;&nbsp;&nbsp;<b>Application Version:</b> {0}", strApplicationVersion);
 				HtmlMessage += "<br/>";
 				HtmlMessage += string.Format("&nbsp;&nbsp;&nbsp;&nbsp;<b>Error Message:</b> {0}", strLicenseKeyString);
 				HtmlMessage += "<br/>";
@@ -462,7 +462,7 @@ namespace LicenseManager
 			try
 			{
 				string			strAppString = strWhichApp + ": " + Assembly.GetEntryAssembly().GetName().Name.ToString();
-				string			strApplicationDate = Foundation.NSBundle.MainBundle.InfoDictionary["CFBundleShortVersionString"].ToString();
+				string			strApplicationVersion = Foundation.NSBundle.MainBundle.InfoDictionary["CFBundleShortVersionString"].ToString();
 
 				EmailTitle = "License Key -- DEACTIVATED (MacOS)";
 				EmailSubject = "From " + strAppString + ": License Key DEACTIVATED (MacOS)";
@@ -563,7 +563,7 @@ namespace LicenseManager
 				HtmlMessage += "<br/>";
 				HtmlMessage += string.Format("&nbsp;&nbsp;&nbsp;&nbsp;<b>Machine ID:</b> {0}", strMachineUUID);
 				HtmlMessage += "<br/>";
-				HtmlMessage += string.Format("&nbsp;&nbsp;&nbsp;&nbsp;<b>Application Version:</b> {0}", strApplicationDate);
+				HtmlMessage += string.Format("&nbsp;&nbsp;&nbsp;&nbsp;<b>Application Version:</b> {0}", strApplicationVersion);
 				HtmlMessage += "<br/>";
 				HtmlMessage += "</p>";
 
