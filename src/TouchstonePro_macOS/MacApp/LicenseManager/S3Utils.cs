@@ -254,7 +254,7 @@ namespace LicenseManager
 
 			try
 			{
-				string			strAppString = strWhichApp + ": " + Assembly.GetEntryAssembly().GetName().Name.ToString();
+				string			strAppString = strWhichApp + ": " + Assembly.GetEntryAssembly().GetName().Name;
 				string			strApplicationVersion = Foundation.NSBundle.MainBundle.InfoDictionary["CFBundleShortVersionString"].ToString();
 
 				string			strLicenseKeyString = "";
@@ -461,7 +461,7 @@ namespace LicenseManager
 
 			try
 			{
-				string			strAppString = strWhichApp + ": " + Assembly.GetEntryAssembly().GetName().Name.ToString();
+				string			strAppString = strWhichApp + ": " + Assembly.GetEntryAssembly().GetName().Name;
 				string			strApplicationVersion = Foundation.NSBundle.MainBundle.InfoDictionary["CFBundleShortVersionString"].ToString();
 
 				EmailTitle = "License Key -- DEACTIVATED (MacOS)";
@@ -615,9 +615,9 @@ namespace LicenseManager
 				MailAddress msgReply = new MailAddress(FromAddress);
 				msg.ReplyTo = msgReply;
 
-				msg.Subject = EmailSubject.ToString();
+				msg.Subject = EmailSubject;
 				msg.SubjectEncoding = System.Text.Encoding.UTF8;
-				msg.Body = HtmlMessage.ToString();
+				msg.Body = HtmlMessage;
 				msg.BodyEncoding = System.Text.Encoding.UTF8;
 				msg.IsBodyHtml = true;
 				smtpClient.Send(msg);
